@@ -89,7 +89,7 @@ namespace RPGバトルシステム_
       if (!Program.Title)
       {
         //画像の描画
-        g.DrawImage(Resource.bmEnemy[0], Image_X, Image_Y, 125 * Image_S, 125 * Image_S);
+        g.DrawImage(Resource.CharaBM[0], Image_X, Image_Y, 125 * Image_S, 125 * Image_S);
 
         //自爆用画像
         if (mExplosionImage)

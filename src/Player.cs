@@ -110,7 +110,7 @@ namespace RPGバトルシステム_
       {
         //画像の描画
         g.DrawImage(Resource.
-          bmPlayer[1], Image_X, Image_Y, 196 * Image_S, 250 * Image_S);
+          CharaBM[3], Image_X, Image_Y, 196 * Image_S, 250 * Image_S);
       }
     }
   }
