@@ -521,8 +521,12 @@ namespace RPGバトルシステム_
 			return mMRect.Contains(e.X, e.Y);
         }
 
+		public event EventHandler Click;
+
 		public void MouseDown(MouseEventArgs e)
         {
+			if (contains(e) && Click != null) //ボタンの中が押されたら
+				Click(this, e);
         }
 	}
 }

@@ -46,6 +46,8 @@ namespace RPGバトルシステム_
 
 			mBtn = new Btn("ゲームスタート！", Resource.f[0], Resource.sb[0], Resource.sb[1], Resource.Rect[0], Resource.Rect[1]);
 
+			mBtn.Click += new EventHandler(start);
+
 			mTitleDraw.Add(mBtn);
 
 			mBattleDraw.Add(mBackImage);
@@ -66,6 +68,12 @@ namespace RPGバトルシステム_
 			mBtn.MouseDown(e);
 			Invalidate();
         }
+
+		public void start(object sender, EventArgs e) //ボタンが押されたら
+		{
+			if (Title) //タイトル画面ならキー入力と同じく戦闘開始
+				OnKeyDown(new KeyEventArgs(Keys.Enter));
+		}
 
 		void damageEnemy(float d, int m) //モンスターに与えるダメージ
         {
