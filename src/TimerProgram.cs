@@ -223,6 +223,7 @@ namespace RPGバトルシステム_
 				MessageLog.mEscape = false;
 				MessageLog.mMark_Y = 393;
 				
+				Program.EnemyArrayNumber = 0; //次の戦闘は敵の数が減ることがある
 				Program.EndTurn = false;
 				Program.Title = true;
 				mReturnTitle = false;
