@@ -174,6 +174,7 @@ namespace RPGバトルシステム_
 				MessageLog.mMark_Y = 393;
 				mMessageLog.mMark_EnemyChoice_Y = 393;
 				MessageLog.mAttack = true;
+				MessageLog.mSkill = false;
 			}
 
 			if (keyValue == Keys.Up)
