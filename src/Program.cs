@@ -276,6 +276,7 @@ namespace RPGバトルシステム_
 					MessageLog.mDefense = false;
 					MessageLog.mAttack = true;
 					mPlayer.mDefense = true;
+					mPlayer.DefenseTurn = 0; //防御のたびに2ターン数え直す
 					TimerProgram.mMarkAnime = false;
 					PlayerTurn = false;
 				}
