@@ -69,11 +69,11 @@ namespace RPGバトルシステム_
         // nothing.
         mHP -= _damage / 2;	//防御の時のダメージ半減
         DefenseTurn++;
-        // Guard ends on the second guarded hit, but DefenseTurn is never reset here, so a later
-        // guard counts on from 2.
+        // Guard ends on the second guarded hit, and the count starts again for a later guard.
         if (DefenseTurn == 2)
         {
           mDefense = false;
+          DefenseTurn = 0;
         }
       }
 
