@@ -154,6 +154,7 @@ namespace RPGバトルシステム_
 						Program.mEnemy[Program.EnemyArrayNumber].Image_S = 0;
 						Program.mHPBar[Program.EnemyArrayNumber + 1].Image_S = 0;
 						mEnemyFlashNumber += 1;
+						tm_Check4 = 0;
 						// Returning here skips the remaining steps and the counter increments for
 						// this tick.
 						return;
