@@ -13,7 +13,7 @@ namespace RPGバトルシステム_
 		public static int tm_Check2 = 0;    public static int tm_Check3 = 0;
 		public static int tm_Check4 = 2;    public static int tm_Check5 = 2;
 		public static int tm_Check6 = 0;
-		public static int MarkNunber = 0;
+		public static int MarkNumber = 0;
 		public static int mGiveDamage = 0;
 		public static int mEnemyFlashNumber = 0;
 		public static int mPlayerFlashNumber = 0;
@@ -32,7 +32,7 @@ namespace RPGバトルシステム_
 			// ticks.
 			if(tm_Check0 == 4)
 			{
-				switch(MarkNunber)
+				switch(MarkNumber)
 				{
 					case 0:
 						// Only the cursor of the active menu blinks: the enemy choice wins over
@@ -49,7 +49,7 @@ namespace RPGバトルシステム_
 						{
 							MessageLog.mMark_EnemyChoice = "";
 						}
-						MarkNunber = 1;
+						MarkNumber = 1;
 						break;
 					case 1:
 						if((MessageLog.mSkillChoice == false && MessageLog.mEnemyChoice == false))
@@ -64,7 +64,7 @@ namespace RPGバトルシステム_
 						{
 							MessageLog.mMark_EnemyChoice = "▶";
 						}
-						MarkNunber = 0;
+						MarkNumber = 0;
 						break;
 				}
 				tm_Check0 = 0;
