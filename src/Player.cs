@@ -38,19 +38,13 @@ namespace RPGバトルシステム_
       mMP = mMMP;
 
       mAtk = 20;
-      int _Atk = mAtk;
-      // With attack 20, skills come out as 20, 30, 40 and a deathblow of 100; the float casts
-      // truncate toward zero.
-      float _Atk_1_5 = mAtk * 1.5f;
-      float _Atk_2 = mAtk * 2.0f;
+      // With attack 20, skills come out as 20, 30, 40 and a deathblow of 100; the float cast
+      // truncates toward zero.
+      mAtk_Skill_1 = mAtk;
+      mAtk_Skill_2 = (int)(mAtk * 1.5f);
+      mAtk_Skill_3 = mAtk * 2;
 
-      int _Atk_Deathblow = mAtk * 5;
-
-      mAtk_Skill_1 = _Atk;
-      mAtk_Skill_2 = (int)_Atk_1_5;
-      mAtk_Skill_3 = (int)_Atk_2;
-
-      mAtk_Skill_Deathblow = _Atk_Deathblow;
+      mAtk_Skill_Deathblow = mAtk * 5;
     }
 
     //--------------------------------------------
