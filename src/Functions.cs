@@ -45,26 +45,26 @@ namespace RPGバトルシステム_
 
 				//エネミー「名前」.txtを検索してステータスを取得する
 				string data2 = data1_1+".txt";
-				using (BinaryReader reader3 = new BinaryReader(new FileStream(data2, FileMode.Open)))
+				using (BinaryReader reader2 = new BinaryReader(new FileStream(data2, FileMode.Open)))
 				{
-					data2_1 = reader3.ReadInt32();
-					data2_2 = reader3.ReadInt32();
-					data2_3 = reader3.ReadInt32();
+					data2_1 = reader2.ReadInt32();
+					data2_2 = reader2.ReadInt32();
+					data2_3 = reader2.ReadInt32();
 					Console.WriteLine("data2_1 = " + data2_1);
 					Console.WriteLine("data2_2 = " + data2_2);
 					Console.WriteLine("data2_3 = " + data2_3);
 				}
 
 				string data3 = data1_1 + "_ステータス.txt";
-				using (BinaryReader reader2 = new BinaryReader(new FileStream(data3, FileMode.Open)))
+				using (BinaryReader reader3 = new BinaryReader(new FileStream(data3, FileMode.Open)))
 				{
 					// Earlier records are read and overwritten; only the record for level rnd2 is
 					// kept.
 					for (int j = 0; j < rnd2; j++)
 					{
-						data3_1 = reader2.ReadInt32();
-						data3_2 = reader2.ReadInt32();
-						data3_3 = reader2.ReadInt32();
+						data3_1 = reader3.ReadInt32();
+						data3_2 = reader3.ReadInt32();
+						data3_3 = reader3.ReadInt32();
 					}
 					Console.WriteLine("lv = " + rnd2);
 					Console.WriteLine("data3_1 = " + data3_1);
